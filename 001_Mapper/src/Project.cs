@@ -199,6 +199,7 @@ namespace Mapper
                                     JPGQuality[2] = Convert.ToInt32(itemValueStr); 
                                     break;
 
+                                case "MapService": MapService = itemValueStr; break;
                                 case "UseHybrid": UseHybrid = Convert.ToBoolean(itemValueStr); break;
                                 case "SaveZoomLevels": SaveZoomLevels = itemValueStr; break;
                                 case "TotalRegionPoints": Project.Region.TotalPoints = Convert.ToInt32(itemValueStr); break;

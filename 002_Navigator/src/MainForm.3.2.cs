@@ -18,10 +18,15 @@ namespace Navigator {
         }
 
         private void MainForm_Paint(object sender, PaintEventArgs e) {
-            
+
+            // The desktop paints the form under its splash screen too, before there is a screen
+            // to copy, and again while closing.
+            if (!Interface.Running)
+                return;
+
             // In regular mode the prepared bitmap is copied to the form; in rotate mode Direct3D
             // presents its own back buffer.
-            if (Interface.ViewMode == VIEW_MODE.REGULAR)
+            if (Interface.ViewMode == VIEW_MODE.FIXED)
                 e.Graphics.DrawImage(Interface.Screen, 0, 0);
 
             if (Interface.ViewMode == VIEW_MODE.ROTATE)

@@ -202,6 +202,72 @@ namespace Navigator
 			}
 		}
 
+		/// <summary>
+		/// Opens every map file of the Maps folder beside the program and reads its header and the
+		/// code of tile 0, which covers the whole map. With no map file it says so and ends.
+		/// </summary>
+		bool EnumerateMaps()
+		{
+			String MapsDir = Interface.appDir+"\\Maps\\";
+			String[] MapFiles = new String[0];
+			if(Directory.Exists(MapsDir)) MapFiles = Directory.GetFiles(MapsDir,"*.map");
+			if(MapFiles.Length==0)
+			{
+				MessageBox.Show("No map files found in "+MapsDir,"Terracrosser");
+				Application.Exit();
+				return false;
+			}
+			int Total = MapFiles.Length;
+			Maps.TotalMaps = Total;
+			Maps.Files = MapFiles;
+			Maps.MapType = new int[Total];
+			Maps.MapTotalFiles = new int[Total];
+			Maps.SW = new COORD[Total];
+			Maps.NE = new COORD[Total];
+			Maps.Zoom = new int[Total];
+			Maps.MaxZoom = new int[Total];
+			Maps.MapWidth = new int[Total];
+			Maps.MapHeight = new int[Total];
+			Maps.ImageWidth = new int[Total];
+			Maps.ImageHeight = new int[Total];
+			Maps.FileStreams = new FileStream[Total];
+			Maps.SavedZoomLevels = new string[Total];
+			Maps.Calibration = new COORD[Total];
+			RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Interface.CalibrationRegistryKey);
+			for(int i=0;i<Total;i++)
+			{
+				FileStream fs = File.OpenRead(MapFiles[i]);
+				Maps.FileStreams[i] = fs;
+				// Little-endian header: map type, map area width and height, image width and
+				// height, tile count, then three bytes of saved zoom levels.
+				byte[] Header = new byte[32];
+				fs.Read(Header,0,32);
+				Maps.MapType[i] = BitConverter.ToInt32(Header,0);
+				Maps.MapWidth[i] = BitConverter.ToInt32(Header,4);
+				Maps.MapHeight[i] = BitConverter.ToInt32(Header,8);
+				Maps.ImageWidth[i] = BitConverter.ToInt32(Header,12);
+				Maps.ImageHeight[i] = BitConverter.ToInt32(Header,16);
+				Maps.MapTotalFiles[i] = BitConverter.ToInt32(Header,20);
+				byte[] ZoomLevels = new byte[3];
+				Array.Copy(Header,24,ZoomLevels,0,3);
+				Maps.SavedZoomLevels[i] = DecodeSavedZoomLevels(ZoomLevels);
+				Maps.Zoom[i] = Maps.SavedZoomLevels[i].IndexOf('+');
+				Maps.MaxZoom[i] = Maps.SavedZoomLevels[i].LastIndexOf('+');
+				// The tile record starts 11 bytes after the offset of tile 0, with its code.
+				byte[] Offset = new byte[8];
+				fs.Read(Offset,0,8);
+				fs.Position = BitConverter.ToInt64(Offset,0)+11;
+				byte[] Code = new byte[40];
+				fs.Read(Code,0,40);
+				Maps.SW[i] = new COORD();
+				Maps.NE[i] = new COORD();
+				DecodeFileCode(Encoding.ASCII.GetString(Code,0,40),ref Maps.SW[i],ref Maps.NE[i]);
+				Maps.Calibration[i] = new COORD(Convert.ToString(rk.GetValue(MapFiles[i],"")),Interface.provider);
+			}
+			rk.Close();
+			return true;
+		}
+
 		//-------------------------------- IN MOTION -----------------------------------------
 
 		private void GpsTimer_Tick(object sender, System.EventArgs e)
@@ -359,6 +425,8 @@ namespace Navigator
 				e.Cancel = true;
 				return;
 			}
+			// A start that never finished (no map, or an error) has nothing to save or close.
+			if(!Interface.Running) return;
 			Interface.Running = false;
 			SaveRegistry();
 			GpsTimer.Enabled = false;

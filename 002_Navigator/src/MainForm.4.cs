@@ -19,7 +19,7 @@ namespace Navigator
 		/// </summary>
 		private bool InitializeScreen()
 		{
-			Interface.ScreenSize = new Size(Width, Height);
+			Interface.ScreenSize = new Size(ClientSize.Width, ClientSize.Height);
 			Interface.ScreenNaviPoint = new Point(Interface.ScreenSize.Width / 2, Interface.ScreenSize.Height / 2);
 			Interface.Screen = new Bitmap(Interface.ScreenSize.Width, Interface.ScreenSize.Height);
 			Interface.Canvas = Graphics.FromImage(Interface.Screen);

@@ -249,7 +249,7 @@ namespace Navigator
                     ne = new COORD(Maps.CachedNE[cid]);
                     sw = new COORD(Maps.CachedSW[cid]);
 
-                    if (!GetMapScreenCoords(mid, ne, sw, ref worldPointX, ref worldPointY, ref screenPos, ref screenSize))
+                    if (!GetMapScreenCoords(mid, ne, sw, ref worldPointX, ref worldPointY, ref screenSize, ref screenPos))
                     {
                         cacheChecked[cid] = false; // remove outdated map from cache
                         continue;
@@ -313,7 +313,7 @@ namespace Navigator
 
                             // Off-screen tiles are not decoded. screen stays null and the tile is
                             // neither drawn nor cached.
-                            if (GetMapScreenCoords(mid, ne, sw, ref worldPointX, ref worldPointY, ref screenPos, ref screenSize))
+                            if (GetMapScreenCoords(mid, ne, sw, ref worldPointX, ref worldPointY, ref screenSize, ref screenPos))
                             {
                                 // Считываем размер блока данных карты
                                 data = new byte[4];

@@ -429,12 +429,6 @@ namespace Navigator
 			MEDIUM
 		}
 
-		enum COORDINATE_TYPE
-		{
-			LATITUDE = 0,
-			LONGITUDE
-		}
-
 		enum KML_MODE
 		{
 			NONE = 0,

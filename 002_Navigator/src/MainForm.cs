@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Microsoft.WindowsMobile.DirectX.Direct3D;
 using System.Runtime.InteropServices;
-using Navigator.Map;
 
 namespace Navigator
 {

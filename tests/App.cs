@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>
+	/// Runs the Navigator's MainForm in the test: a Maps folder beside Navigator.exe holding only
+	/// the maps a test names, a fresh registry key and POI folder, message boxes answered and their
+	/// texts kept, and the form's private members reached by reflection.
+	/// </summary>
+	public sealed class App : IDisposable
+	{
+		public static readonly string Dir = Path.GetDirectoryName(typeof(Navigator.MainForm).Assembly.Location);
+		public static readonly string MapsDir = Path.Combine(Dir, "Maps");
+		public static readonly string PoiDir = Path.Combine(Dir, "POI");
+		public static readonly string SampleMap = Path.Combine(Dir, "..", "..", "..", "..", "002_Navigator", "Maps", "sample.map");
+		public const string RegistryKey = @"Software\Terracrosser";
+		public static readonly List<string> Messages = new List<string>();
+
+		public readonly Form Form;
+		static System.Windows.Forms.Timer messageBoxTimer;
+
+		/// <summary>
+		/// Only the given map files stay in the Maps folder; settings and POIs start from nothing.
+		/// </summary>
+		public static void Prepare(params string[] maps)
+		{
+			if (Directory.Exists(MapsDir)) Directory.Delete(MapsDir, true);
+			Directory.CreateDirectory(MapsDir);
+			foreach (string map in maps) File.Copy(map, Path.Combine(MapsDir, Path.GetFileName(map)));
+			if (Directory.Exists(PoiDir)) Directory.Delete(PoiDir, true);
+			Registry.CurrentUser.DeleteSubKeyTree(RegistryKey, false);
+			Messages.Clear();
+		}
+
+		public App(Form form)
+		{
+			Form = form;
+		}
+
+		/// <summary>
+		/// Shows a new MainForm, as Program does, over the given maps (the sample map when none is
+		/// named) and waits until its start has finished.
+		/// </summary>
+		public static App Start(params string[] maps)
+		{
+			Prepare(maps.Length == 0 ? new string[] { SampleMap } : maps);
+			AnswerMessageBoxes();
+			App app = new App(new Navigator.MainForm());
+			app.Form.Show();
+			Pump(() => (bool)app.Get("Interface.Running"));
+			return app;
+		}
+
+		public void Dispose()
+		{
+			if (!Form.IsDisposed) Form.Close();
+			Pump(() => Form.IsDisposed);
+		}
+
+		/// <summary>
+		/// A field of the form, or of one of its fields: "Interface.NaviCoord.Latitude".
+		/// </summary>
+		public object Get(string path)
+		{
+			object value = Form;
+			foreach (string name in path.Split('.')) value = Field(value, name).GetValue(value);
+			return value;
+		}
+
+		public void Set(string path, object newValue)
+		{
+			int dot = path.LastIndexOf('.');
+			object owner = dot < 0 ? Form : Get(path.Substring(0, dot));
+			Field(owner, path.Substring(dot + 1)).SetValue(owner, newValue);
+		}
+
+		public T Control<T>(string name) where T : Control
+		{
+			return (T)Get(name);
+		}
+
+		public object Call(string method, params object[] args)
+		{
+			return Form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Form, args);
+		}
+
+		/// <summary>
+		/// A click on a menu item as the form wires it: the item's own Click handler.
+		/// </summary>
+		public void Click(string item)
+		{
+			InvokeEvent(Get(item), "Click", EventArgs.Empty);
+		}
+
+		public void Key(Keys key)
+		{
+			Call("MainForm_KeyDown", Form, new KeyEventArgs(key));
+			Call("MainForm_KeyUp", Form, new KeyEventArgs(key));
+		}
+
+		/// <summary>
+		/// Types the text into a box and presses Enter there, through the box's KeyPress handler.
+		/// </summary>
+		public void Type(string box, string text)
+		{
+			TextBox textBox = Control<TextBox>(box);
+			textBox.Text = text;
+			InvokeEvent(textBox, "KeyPress", new KeyPressEventArgs('\r'));
+		}
+
+		/// <summary>
+		/// Runs the action from the message loop once the form next waits there, as for the
+		/// input panels, which wait for keys inside a handler.
+		/// </summary>
+		public static void Later(Action action)
+		{
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate { timer.Dispose(); action(); };
+			timer.Start();
+		}
+
+		public static void Pump(Func<bool> until, int milliseconds = 10000)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+			while (!until())
+			{
+				Assert.True(DateTime.Now < end, "timed out; messages: " + string.Join(" / ", Messages));
+				Application.DoEvents();
+				Thread.Sleep(5);
+			}
+		}
+
+		/// <summary>
+		/// Closes every message box as it opens and keeps its text in Messages.
+		/// </summary>
+		public static void AnswerMessageBoxes()
+		{
+			if (messageBoxTimer != null) messageBoxTimer.Dispose();
+			System.Windows.Forms.Timer timer = messageBoxTimer = new System.Windows.Forms.Timer();
+			timer.Interval = 20;
+			timer.Tick += delegate
+			{
+				Form[] forms = new Form[Application.OpenForms.Count];
+				((System.Collections.ICollection)Application.OpenForms).CopyTo(forms, 0);
+				foreach (Form form in forms)
+				{
+					FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+					if (text == null) continue;
+					Messages.Add((string)text.GetValue(form));
+					form.Close();
+				}
+			};
+			timer.Start();
+		}
+
+		static void InvokeEvent(object control, string name, EventArgs args)
+		{
+			MethodInfo raise = typeof(Control).GetMethod("On" + name, BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { args.GetType() }, null);
+			raise.Invoke(control, new object[] { args });
+		}
+
+		static FieldInfo Field(object owner, string name)
+		{
+			return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		}
+	}
+}
