@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -53,6 +54,14 @@ namespace Tests
 		public static App Start(params string[] maps)
 		{
 			Prepare(maps.Length == 0 ? new string[] { SampleMap } : maps);
+			return Open();
+		}
+
+		/// <summary>
+		/// Shows a new MainForm over the maps, settings and POIs that are there.
+		/// </summary>
+		public static App Open()
+		{
 			AnswerMessageBoxes();
 			App app = new App(new Navigator.MainForm());
 			app.Form.Show();
@@ -99,6 +108,77 @@ namespace Tests
 		public void Click(string item)
 		{
 			InvokeEvent(Get(item), "Click", EventArgs.Empty);
+		}
+
+		public void KeyDown(Keys key)
+		{
+			Call("MainForm_KeyDown", Form, new KeyEventArgs(key));
+		}
+
+		/// <summary>
+		/// A press on the screen from one point to another: a tap when both lie in one zone.
+		/// </summary>
+		public void Press(Point down, Point up)
+		{
+			Call("MainForm_MouseDown", Form, new MouseEventArgs(MouseButtons.Left, 1, down.X, down.Y, 0));
+			Call("MainForm_MouseUp", Form, new MouseEventArgs(MouseButtons.Left, 1, up.X, up.Y, 0));
+		}
+
+		/// <summary>
+		/// The middle of a touch zone: 1 top left, 2 top right, 3 bottom left, 4 bottom right.
+		/// </summary>
+		public Point Zone(int zone)
+		{
+			Size size = Form.ClientSize;
+			return new Point(zone % 2 == 1 ? size.Width / 4 : size.Width * 3 / 4, zone <= 2 ? size.Height / 4 : size.Height * 3 / 4);
+		}
+
+		public void Tap(int zone)
+		{
+			Press(Zone(zone), Zone(zone));
+		}
+
+		/// <summary>
+		/// Holds the finger down in a zone until MouseDownTimer has fired.
+		/// </summary>
+		public void LongPress(int zone)
+		{
+			Call("MainForm_MouseDown", Form, new MouseEventArgs(MouseButtons.Left, 1, Zone(zone).X, Zone(zone).Y, 0));
+			Pump(() => !((System.Windows.Forms.Timer)Get("MouseDownTimer")).Enabled);
+			Call("MainForm_MouseUp", Form, new MouseEventArgs(MouseButtons.Left, 1, Zone(zone).X, Zone(zone).Y, 0));
+		}
+
+		/// <summary>
+		/// Holds a key down until its timer has fired, then lets it go.
+		/// </summary>
+		public void LongKey(Keys key, string timer)
+		{
+			KeyDown(key);
+			Pump(() => !((System.Windows.Forms.Timer)Get(timer)).Enabled);
+			Call("MainForm_KeyUp", Form, new KeyEventArgs(key));
+		}
+
+		/// <summary>
+		/// Lets the form paint what it drew, as it does between two user actions.
+		/// </summary>
+		public void Settle()
+		{
+			Pump(() => !(bool)Get("Interface.RefreshingScreen"));
+		}
+
+		public double Latitude { get { return (double)Get("Interface.NaviCoord.Latitude"); } }
+		public double Longitude { get { return (double)Get("Interface.NaviCoord.Longitude"); } }
+
+		/// <summary>
+		/// Sets the position the map shows, as Go to leaves it: free of the GPS.
+		/// </summary>
+		public void MoveTo(double latitude, double longitude)
+		{
+			object coord = Get("Interface.NaviCoord");
+			Set("Interface.NaviCoord", Activator.CreateInstance(coord.GetType(), latitude, longitude));
+			Set("Interface.FreeNaviCoord", true);
+			Call("DrawMap");
+			Settle();
 		}
 
 		public void Key(Keys key)

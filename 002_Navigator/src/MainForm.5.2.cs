@@ -256,6 +256,7 @@ namespace Navigator {
                 LatDegMTextBox.Text = sValues[0];
                 LatMinMTextBox.Text = sValues[1];
                 MediumLatLabel.Text = "'" + sValues[2];
+                ShortLatLabel.Text = "°" + sValues[2];
 
                 String sLon = ConvertCoordinateToText(defaultCoord.Longitude, COORDINATE_TYPE.LONGITUDE);
                 sValues = sLon.Split(' ');
@@ -264,6 +265,7 @@ namespace Navigator {
                 LonDegMTextBox.Text = sValues[0];
                 LonMinMTextBox.Text = sValues[1];
                 MediumLonLabel.Text = "'" + sValues[2];
+                ShortLonLabel.Text = "°" + sValues[2];
 
                 ShortCoordinatesPanel.Hide();
                 MediumCoordinatesPanel.Show();
@@ -283,6 +285,7 @@ namespace Navigator {
                 LatMinTextBox.Text = sValues[1];
                 LatSecTextBox.Text = sValues[2];
                 LongLatLabel.Text = "\"" + sValues[3];
+                ShortLatLabel.Text = "°" + sValues[3];
 
                 String sLon = ConvertCoordinateToText(defaultCoord.Longitude, COORDINATE_TYPE.LONGITUDE);
                 sValues = sLon.Split(' ');
@@ -293,6 +296,7 @@ namespace Navigator {
                 LonMinTextBox.Text = sValues[1];
                 LonSecTextBox.Text = sValues[2];
                 LongLonLabel.Text = "\"" + sValues[3];
+                ShortLonLabel.Text = "°" + sValues[3];
 
                 ShortCoordinatesPanel.Hide();
                 MediumCoordinatesPanel.Hide();

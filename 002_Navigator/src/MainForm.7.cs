@@ -267,6 +267,8 @@ namespace Navigator
             currentMI.Parent = this;
             currentMI.Focus();
             currentMI.Dispose();
+            // The desktop leaves the keys with the disposed item; the form takes them back.
+            Focus();
         }
         private void SimpleSettingsItem_Click(object sender, EventArgs e)
         {
@@ -842,14 +844,18 @@ namespace Navigator
             }
             else
             {
-                RenamePOIInKML(selectedNode, name);
+                // As for a group, the node is renamed only when the file was written.
+                if (RenamePOIInKML(selectedNode, name))
+                {
+                    selectedNode.Text = name;
+                }
             }
             POITree.Focus();
         }
 
         /// <summary>
-        /// Sets the name element of the Placemark at the node's index and rewrites the file. The
-        /// tree node text is not changed here.
+        /// Sets the name element of the Placemark at the node's index and rewrites the file;
+        /// returns false when the file could not be written.
         /// </summary>
         private bool RenamePOIInKML(TreeNode selectedNode, string name)
         {
