@@ -107,7 +107,12 @@ namespace Tests
 		/// </summary>
 		public void Click(string item)
 		{
-			InvokeEvent(Get(item), "Click", EventArgs.Empty);
+			object control = Get(item);
+			// The desktop's link label is clicked between its mouse down and its mouse up.
+			MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+			if (control is LinkLabel) InvokeEvent(control, "MouseDown", mouse);
+			InvokeEvent(control, "Click", EventArgs.Empty);
+			if (control is LinkLabel) InvokeEvent(control, "MouseUp", mouse);
 		}
 
 		public void KeyDown(Keys key)

@@ -278,7 +278,8 @@ namespace Navigator
         private void ExitMI_Click(object sender, EventArgs e)
         {
             HideCommandsMenu(sender);
-            Close();
+            // Closed once the click is over: the desktop's link label still draws itself after it.
+            BeginInvoke(new MethodInvoker(Close));
         }
 
         /// <summary>
