@@ -120,13 +120,23 @@ namespace Tests
 			Call("MainForm_KeyDown", Form, new KeyEventArgs(key));
 		}
 
+		public void KeyUp(Keys key)
+		{
+			Call("MainForm_KeyUp", Form, new KeyEventArgs(key));
+		}
+
+		void Mouse(string handler, Point point)
+		{
+			Call(handler, Form, new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0));
+		}
+
 		/// <summary>
 		/// A press on the screen from one point to another: a tap when both lie in one zone.
 		/// </summary>
 		public void Press(Point down, Point up)
 		{
-			Call("MainForm_MouseDown", Form, new MouseEventArgs(MouseButtons.Left, 1, down.X, down.Y, 0));
-			Call("MainForm_MouseUp", Form, new MouseEventArgs(MouseButtons.Left, 1, up.X, up.Y, 0));
+			Mouse("MainForm_MouseDown", down);
+			Mouse("MainForm_MouseUp", up);
 		}
 
 		/// <summary>
@@ -148,9 +158,9 @@ namespace Tests
 		/// </summary>
 		public void LongPress(int zone)
 		{
-			Call("MainForm_MouseDown", Form, new MouseEventArgs(MouseButtons.Left, 1, Zone(zone).X, Zone(zone).Y, 0));
+			Mouse("MainForm_MouseDown", Zone(zone));
 			Pump(() => !((System.Windows.Forms.Timer)Get("MouseDownTimer")).Enabled);
-			Call("MainForm_MouseUp", Form, new MouseEventArgs(MouseButtons.Left, 1, Zone(zone).X, Zone(zone).Y, 0));
+			Mouse("MainForm_MouseUp", Zone(zone));
 		}
 
 		/// <summary>
@@ -160,7 +170,7 @@ namespace Tests
 		{
 			KeyDown(key);
 			Pump(() => !((System.Windows.Forms.Timer)Get(timer)).Enabled);
-			Call("MainForm_KeyUp", Form, new KeyEventArgs(key));
+			KeyUp(key);
 		}
 
 		/// <summary>
@@ -188,8 +198,8 @@ namespace Tests
 
 		public void Key(Keys key)
 		{
-			Call("MainForm_KeyDown", Form, new KeyEventArgs(key));
-			Call("MainForm_KeyUp", Form, new KeyEventArgs(key));
+			KeyDown(key);
+			KeyUp(key);
 		}
 
 		/// <summary>
