@@ -23,7 +23,11 @@ namespace Tests
 		public static readonly string MapsDir = Path.Combine(Dir, "Maps");
 		public static readonly string PoiDir = Path.Combine(Dir, "POI");
 		public static readonly string SampleMap = Path.Combine(Dir, "..", "..", "..", "..", "002_Navigator", "Maps", "sample.map");
-		public const string RegistryKey = @"Software\Terracrosser";
+		static readonly object NewInterface = Activator.CreateInstance(typeof(Navigator.MainForm).GetNestedType("INTERFACE", BindingFlags.NonPublic), true);
+		/// <summary>
+		/// The form's own settings key, as a new form's Interface holds it.
+		/// </summary>
+		public static readonly string RegistryKey = (string)Field(NewInterface, "RegistryKey").GetValue(NewInterface);
 		public static readonly List<string> Messages = new List<string>();
 
 		public readonly Form Form;

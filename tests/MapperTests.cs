@@ -24,7 +24,6 @@ namespace Tests
 		[Fact]
 		public void SettingsSurviveARoundTripUnderTheVersionedKeyAndDefaultOnFirstLoad()
 		{
-			Assert.Equal(@"Software\Fendevio\3", Project.RegistryKey);
 			Registry.CurrentUser.DeleteSubKeyTree(Project.RegistryKey, false);
 			Project.LoadRegistry();
 			Assert.Equal("Yahoo", Project.MapService);

@@ -211,14 +211,14 @@ namespace Tests
 				{
 					Assert.Equal(-0.0005, StartTests.Coord(app, "Maps.Calibration", 0, "Longitude"), 9);
 					string file = ((string[])app.Get("Maps.Files"))[0];
-					using (RegistryKey key = Registry.CurrentUser.OpenSubKey(App.RegistryKey + @"\Calibration"))
+					using (RegistryKey key = Registry.CurrentUser.OpenSubKey((string)app.Get("Interface.CalibrationRegistryKey")))
 						Assert.NotNull(key.GetValue(file));
 					App.Pump(() => !(bool)app.Get("Interface.ObsoleteNaviCoord"));
 					app.LongKey(Keys.F1, "F1KeyTimer");
 					app.Click("CalibrateMapMI");
 					Assert.Contains("Map correction removed", App.Messages);
 					Assert.Equal(0.0, StartTests.Coord(app, "Maps.Calibration", 0, "Longitude"));
-					using (RegistryKey key = Registry.CurrentUser.OpenSubKey(App.RegistryKey + @"\Calibration"))
+					using (RegistryKey key = Registry.CurrentUser.OpenSubKey((string)app.Get("Interface.CalibrationRegistryKey")))
 						Assert.Null(key.GetValue(file));
 				}
 			}

@@ -213,7 +213,7 @@ namespace Navigator
 			if(Directory.Exists(MapsDir)) MapFiles = Directory.GetFiles(MapsDir,"*.map");
 			if(MapFiles.Length==0)
 			{
-				MessageBox.Show("No map files found in "+MapsDir,"Terracrosser");
+				MessageBox.Show("No map files found in "+MapsDir);
 				Application.Exit();
 				return false;
 			}
