@@ -80,6 +80,7 @@ namespace Mapper
             EmergencyExit = Convert.ToBoolean(key.GetValue("EmergencyExit", "false"));
             ProjectIndex = Convert.ToInt32(key.GetValue("ProjectIndex", "-1"));
             SavedProjectName = Convert.ToString(key.GetValue("SavedProjectName", ""));
+            key.Close();
         }
 
         public static void SaveRegistry()
@@ -101,6 +102,7 @@ namespace Mapper
             // LoadRegistry has to convert it back with Convert.ToBoolean.
             key.SetValue("UseHybrid", UseHybrid);
             key.SetValue("SaveZoomLevels", SaveZoomLevels);
+            key.Close();
         }
 
         public static void SaveProject()
