@@ -82,6 +82,20 @@ namespace Tests
 				Assert.Equal(0, (int)app.Get("Interface.MapType"));
 				Assert.Equal(12, (int)app.Get("Interface.Zoom"));
 			}
+
+			// Type 1 has no level 14 but type 2 has: type 1 comes at its own nearest level, 11,
+			// whichever of the two files is read first.
+			string[] levels = { null, "----------++--------", "--------------+-----" };
+			for (int type = 1; type <= 2; type++)
+			{
+				string a = StartTests.WriteMap("a.map", type, 36, 0, 0.7, levels[type]);
+				string b = StartTests.WriteMap("b.map", 3 - type, 36, 0, 0.7, levels[3 - type]);
+				using (App app = App.Start(App.SampleMap, a, b))
+				{
+					Assert.Equal(1, (int)app.Call("GetNextMapType"));
+					Assert.Equal(11, (int)app.Get("Interface.Zoom"));
+				}
+			}
 		}
 
 		[Fact]

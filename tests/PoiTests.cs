@@ -186,6 +186,27 @@ namespace Tests
 				tree.SelectedNode = tree.Nodes[0];
 				app.Click("CheckPOIMI");    // the group unmarked
 				Assert.True(PixelsOf(app, circle, blue) < circlePixels / 2);
+
+				// A fix 0.003 degrees east, 35 pixels at zoom 14, turns the map; Zoom X 2 leaves the
+				// turning map as it is, and the POI with it.
+				app.Click("CheckPOIMI");
+				string track = Path.Combine(Path.GetTempPath(), "poi-turn.txt");
+				File.WriteAllText(track, "36.0089 -0.008 0 0 6 100\n");
+				Environment.SetEnvironmentVariable("GPS_TRACK", track);
+				try
+				{
+					app.LongKey(Keys.Enter, "EnterKeyTimer");
+					App.Pump(() => !(bool)app.Get("Interface.ObsoleteNaviCoord"));
+					app.LongKey(Keys.F2, "F2KeyTimer");
+					app.Click("ZoomX2MI");
+					Assert.Equal("ROTATE", app.Get("Interface.ViewMode").ToString());
+					circle.Offset(-35, 0);
+					Assert.True(PixelsOf(app, circle, blue) > 20);
+				}
+				finally
+				{
+					Environment.SetEnvironmentVariable("GPS_TRACK", null);
+				}
 			}
 		}
 

@@ -125,6 +125,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TilesFoundInAFullCacheAreDrawnAgain()
+		{
+			// 16 by 16 tiles at zoom 14: the window shows 6 by 6, and three rows north bring 18 new
+			// tiles before the 18 kept ones, past the cache's 49.
+			using (App app = App.Start(WriteMap("large.map", 0, 36, 0, 0.7, "----------+---+-----")))
+			{
+				app.Form.ClientSize = new Size(1280, 1024);
+				app.MoveTo(36.106, 0);
+				app.MoveTo(36.106, 0);
+				Assert.True(((Bitmap)app.Get("Interface.Screen")).GetPixel(768, 896).G > 150);
+			}
+		}
+
+		[Fact]
 		public void WhereNoMapCoversThePositionItSaysNoMap()
 		{
 			using (App app = App.Start())

@@ -51,10 +51,10 @@ namespace Navigator
             Data.Reset();
             if (!Device.Opened)
             {
-                // The two zero handles mean no notification events are passed. Opened becomes true
-                // whatever handle comes back, so a failed open is not detected here.
+                // The two zero handles mean no notification events are passed. A zero handle back
+                // is a failed open, which leaves the device closed.
                 Device.Handle = GPSOpenDevice(IntPtr.Zero, IntPtr.Zero, null, 0);
-                Device.Opened = true;
+                Device.Opened = Device.Handle != IntPtr.Zero;
             }
             return Device.Opened;
         }
@@ -115,13 +115,13 @@ namespace Navigator
             if ((gpsdata.dwValidFields & GPS_VALID_ALTITUDE_WRT_SEA_LEVEL) != 0)
                 Data.height = gpsdata.flAltitudeWRTSeaLevel;
 
-            // Getting the heading. Only take it into account if we're moving at least at 4 km/h
-            if ((gpsdata.dwValidFields & GPS_VALID_HEADING) != 0 && Data.speed>=4)
-                Data.heading = gpsdata.flHeading;
-                
             // Getting the speed. Sometimes it is in km/h, sometimes in knots...
             if ((gpsdata.dwValidFields & GPS_VALID_SPEED) != 0)
                 Data.speed = gpsdata.flSpeed*1.85;
+
+            // Getting the heading. Only take it into account if we're moving at least at 4 km/h
+            if ((gpsdata.dwValidFields & GPS_VALID_HEADING) != 0 && Data.speed>=4)
+                Data.heading = gpsdata.flHeading;
 
             // Check that the necessary data is there
             if (Data.satellitesUsed >= 3)

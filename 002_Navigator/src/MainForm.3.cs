@@ -122,7 +122,9 @@ namespace Navigator
 				Boolean Checked = false;
 				// A group shows as checked unless a registry subkey exists under its name, so
 				// absent entries mean visible.
-				if(Microsoft.Win32.Registry.CurrentUser.OpenSubKey(RegistryName)==null) Checked = true;
+				RegistryKey HiddenKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(RegistryName);
+				if(HiddenKey==null) Checked = true;
+				else HiddenKey.Close();
 				MasterNode.Checked = Checked;
 				Color TheColor = MarkColor;
 				if(Checked==false) TheColor = UnmarkColor;

@@ -369,6 +369,9 @@ namespace Navigator {
                             // we need to find another map with the closest zoom level
                             // so we can see the same area with the new layout
 
+                            // A nearer type does not keep the zoom found for another type.
+                            if (Maps.MapType[mp] != defaultType)
+                                defaultZoom = 100;
                             defaultType = Maps.MapType[mp];
 
                             // Look for closest zoom
@@ -413,6 +416,9 @@ namespace Navigator {
                             // we need to find another map with the closest zoom level
                             // so we can see the same area with the new layout
 
+                            // A nearer type does not keep the zoom found for another type.
+                            if (Maps.MapType[mp] != defaultType)
+                                defaultZoom = 100;
                             defaultType = Maps.MapType[mp];
 
                             // Look for closest zoom

@@ -21,6 +21,12 @@ namespace Navigator
 		{
 			Interface.ScreenSize = new Size(ClientSize.Width, ClientSize.Height);
 			Interface.ScreenNaviPoint = new Point(Interface.ScreenSize.Width / 2, Interface.ScreenSize.Height / 2);
+			// The back buffer of the previous size is released before a new one replaces it.
+			if (Interface.Screen != null)
+			{
+				Interface.Canvas.Dispose();
+				Interface.Screen.Dispose();
+			}
 			Interface.Screen = new Bitmap(Interface.ScreenSize.Width, Interface.ScreenSize.Height);
 			Interface.Canvas = Graphics.FromImage(Interface.Screen);
 			Interface.IgnoreMouseUp = false;

@@ -381,7 +381,7 @@ namespace Navigator
                             Maps.TotalCachedMaps++;
                         }
                     }
-                    else
+                    else if (cid == -1)
                     {
                         overflowCache = true;
                     }
@@ -508,7 +508,7 @@ namespace Navigator
                 double halfWidth = canvasMidWidth;
                 double halfHeight = canvasMidHeight;
                 // With 2x zoom the visible area covers half the extent in each direction.
-                if (ZoomX2MI.Checked)
+                if (ZoomX2MI.Checked && Interface.ViewMode == VIEW_MODE.FIXED)
                 {
                     halfWidth /= 2;
                     halfHeight /= 2;
@@ -609,7 +609,7 @@ namespace Navigator
                         int offsetX = (int)(poiX - naviX);
                         int offsetY = (int)(poiY - naviY);
 
-                        if (ZoomX2MI.Checked)
+                        if (ZoomX2MI.Checked && Interface.ViewMode == VIEW_MODE.FIXED)
                         {
                             offsetX *= 2;
                             offsetY *= 2;

@@ -33,6 +33,7 @@ namespace Navigator {
                 x = Interface.ScreenSize.Width - wt - 10;
 
             WriteText(text, x, y, fnt);
+            fnt.Dispose();
         }
 
         /// <summary>
@@ -47,6 +48,8 @@ namespace Navigator {
             // Map type 0 swaps the colours to black text with a white outline; every other type
             // gets white text with a black outline.
             if (Interface.MapType == 0) {
+                brush1.Dispose();
+                brush2.Dispose();
                 brush1 = new SolidBrush(Color.Black);
                 brush2 = new SolidBrush(Color.White);
             }
@@ -61,6 +64,8 @@ namespace Navigator {
             g.DrawString(text, fnt, brush2, x + d, y - d);
             g.DrawString(text, fnt, brush2, x - d, y - d);
             g.DrawString(text, fnt, brush1, x, y);
+            brush1.Dispose();
+            brush2.Dispose();
         }
 
     }

@@ -160,6 +160,11 @@ namespace Navigator
             {
                 NameTextBox.Text = oldName;
             }
+            else
+            {
+                // A new name starts from an empty box, not from the last name typed.
+                NameTextBox.Text = "";
+            }
             InputNamePanel.Show();
             NameTextBox.Focus();
             NameTextBox.SelectAll();
