@@ -22,7 +22,7 @@ namespace Tests
 		public static readonly string Dir = Path.GetDirectoryName(typeof(Navigator.MainForm).Assembly.Location);
 		public static readonly string MapsDir = Path.Combine(Dir, "Maps");
 		public static readonly string PoiDir = Path.Combine(Dir, "POI");
-		public static readonly string SampleMap = Path.Combine(Dir, "..", "..", "..", "..", "002_Navigator", "Maps", "sample.map");
+		public static readonly string SampleMap = Path.Combine(Dir, "..", "..", "..", "..", "Navigator", "Maps", "sample.map");
 		static readonly object NewInterface = Activator.CreateInstance(typeof(Navigator.MainForm).GetNestedType("INTERFACE", BindingFlags.NonPublic), true);
 		/// <summary>
 		/// The form's own settings key, as a new form's Interface holds it.
