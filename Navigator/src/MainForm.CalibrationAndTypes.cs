@@ -240,7 +240,7 @@ namespace Navigator
                     double longstep = 0, latstep = 0;
 
                     // Check that map borders are on the screen
-                    if (!GetMapScreenCoords(i, Maps.NE[i], Maps.SW[i], ref longstep, ref latstep, ref swpoint, ref nepoint))
+                    if (!GetMapScreenCoords(i, Maps.NE[i], Maps.SW[i], ref longstep, ref latstep, ref nepoint, ref swpoint))
                         continue;
 
                     // COORD == compares values, so a map with no offset is skipped and is not
@@ -273,7 +273,7 @@ namespace Navigator
                     double longstep = 0, latstep = 0;
 
                     // Check that map borders are on the screen
-                    if (!GetMapScreenCoords(i, Maps.NE[i], Maps.SW[i], ref longstep, ref latstep, ref swpoint, ref nepoint))
+                    if (!GetMapScreenCoords(i, Maps.NE[i], Maps.SW[i], ref longstep, ref latstep, ref nepoint, ref swpoint))
                         continue;
 
                     // Offset is reference minus GPS fix. For example, reference 45.0010 and fix
@@ -587,7 +587,7 @@ namespace Navigator
 			public string CalibrationRegistryKey;
 			public UNITS MeasureUnits;
 			public int ContinuousScrolls;
-			public bool BUG01;
+			public bool PackedPositionBug;
 			public CALIBRATION NeedCalibration;
 			public COORD CalibrationPoint;
 			public NumberFormatInfo provider;

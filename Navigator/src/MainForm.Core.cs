@@ -51,9 +51,9 @@ namespace Navigator
 			{
 				// Initial setup
 				String HardwareName = GetDeviceHardwareName();
-				// Devices with this platform name set BUG01, which turns on the position repacking
+				// Devices with this platform name set PackedPositionBug, which turns on the position repacking
 				// in GpsTimer_Tick.
-				if(HardwareName=="Mio Technology Limited") Interface.BUG01 = true;
+				if(HardwareName=="Mio Technology Limited") Interface.PackedPositionBug = true;
 
 				if(!EnumerateMaps()) return;
 				Gps.Open();
@@ -287,7 +287,7 @@ namespace Navigator
 				// The position arrives packed as degrees*100 plus minutes; e.g. 4530.0 becomes 45
 				// + 30/60 = 45.5. The sign is split off first so the floor-by-100 works on south
 				// and west values too.
-				if(Interface.BUG01) // Fix for MiO A701 yield incorrect NMEA position
+				if(Interface.PackedPositionBug) // Fix for MiO A701 yield incorrect NMEA position
 				{
 					// Latitude
 					double TotalLatitude = Interface.NaviCoord.Latitude;
@@ -479,9 +479,9 @@ namespace Navigator
 			Interface.MapType = Convert.ToInt32(key.GetValue("MapType","0"));
 			// Values are stored as invariant-culture strings by SaveRegistry, so they are parsed
 			// with the same provider; the defaults apply on first run.
-			double zPOILat = Convert.ToDouble(key.GetValue("POILatitude","36"),Interface.provider);
-			double zPOILon = Convert.ToDouble(key.GetValue("POILongitude","0"),Interface.provider);
-			Interface.NaviCoord = new COORD(zPOILat,zPOILon);
+			double POILat = Convert.ToDouble(key.GetValue("POILatitude","36"),Interface.provider);
+			double POILon = Convert.ToDouble(key.GetValue("POILongitude","0"),Interface.provider);
+			Interface.NaviCoord = new COORD(POILat,POILon);
 			Interface.Zoom = Convert.ToInt32(key.GetValue("Zoom","19"));
 			RotatingMapMI.Checked = Convert.ToBoolean(key.GetValue("RotatingMapCB","true"));
 			Interface.CoordinatesStyle = (COORDINATES_STYLE)Enum.ToObject(typeof(COORDINATES_STYLE),Convert.ToInt32(key.GetValue("CoordinatesStyle","0")));
@@ -544,14 +544,14 @@ namespace Navigator
 				// Substring throw, which falls through to the unknown result.
 				if (SystemParametersInfo(257,256,buf,0)!=0) // SPI_GETOEMINFO
 				{
-					Encoding zUCobj = new UnicodeEncoding();
-					OemInfo = zUCobj.GetString(buf,0,256);
+					Encoding Unicode = new UnicodeEncoding();
+					OemInfo = Unicode.GetString(buf,0,256);
 					OemInfo = OemInfo.Substring(0,OemInfo.IndexOf("\0"));
 				}
 				if (SystemParametersInfo(258,256,buf,0)!=0) // SPI_GETPLATFORMTYPE
 				{
-					Encoding zUCobj = new UnicodeEncoding();
-					Platform = zUCobj.GetString(buf,0,256);
+					Encoding Unicode = new UnicodeEncoding();
+					Platform = Unicode.GetString(buf,0,256);
 					Platform = Platform.Substring(0,Platform.IndexOf("\0"));
 				}
 				// Only the platform string is returned; the OEM string is read but not used.
@@ -644,11 +644,11 @@ namespace Navigator
 			double a = Interface.NaviCoord.Longitude;
 			// Mercator projection: y = ln(tan(45° + latitude/2))
 			double f = Math.PI/4+DegreeToRadian(Interface.NaviCoord.Latitude)/2;
-			double SzLon = Maps.Calibration[mi].Latitude;
-			double SzLat = Maps.Calibration[mi].Longitude;
+			double CalibrationLat = Maps.Calibration[mi].Latitude;
+			double CalibrationLon = Maps.Calibration[mi].Longitude;
 			// Bring the map longitudes into the range around the current position (crossing 180 degrees)
-			double u = MapsNE.Longitude-SzLat;
-			double v = MapsSW.Longitude-SzLat;
+			double u = MapsNE.Longitude-CalibrationLon;
+			double v = MapsSW.Longitude-CalibrationLon;
 			if(u<v) u += 360;
 			// d is twice the distance from the map centre to the current longitude; shifting by
 			// 360 in either direction is taken when it brings the map closer to the position.
@@ -677,13 +677,13 @@ namespace Navigator
 			}
 			else relativeX = -1;
 			// Get final (x,y) from latitude
-			double TrapezoidalScaleAtNE = Math.PI/4+DegreeToRadian(MapsNE.Latitude-SzLon)/2;
-			double TrapezoidalScaleAtSW = Math.PI/4+DegreeToRadian(MapsSW.Latitude-SzLon)/2;
+			double MercatorAngleAtNE = Math.PI/4+DegreeToRadian(MapsNE.Latitude-CalibrationLat)/2;
+			double MercatorAngleAtSW = Math.PI/4+DegreeToRadian(MapsSW.Latitude-CalibrationLat)/2;
 			// Mercator scale: image height divided by the difference of ln(tan(45° + lat/2))
 			// between the NE and SW edges, so y grows with the projected latitude, not linearly.
-			double s = Maps.ImageHeight[mi]/Math.Log(Math.Tan(TrapezoidalScaleAtNE)/Math.Tan(TrapezoidalScaleAtSW));
+			double s = Maps.ImageHeight[mi]/Math.Log(Math.Tan(MercatorAngleAtNE)/Math.Tan(MercatorAngleAtSW));
 			double b2 = s*Math.Log(Math.Tan(f));
-			double c2 = s*Math.Log(Math.Tan(TrapezoidalScaleAtSW));
+			double c2 = s*Math.Log(Math.Tan(MercatorAngleAtSW));
 			// Projected distance of the current latitude from the SW edge, in pixels.
 			relativeY = b2-c2;
 			coordSW.Y = (int)(-relativeY);

@@ -80,7 +80,7 @@ namespace Navigator
             // an outline around the coloured line.
             Pen penBuffer = new Pen(bufferColor, penGPS.Width + 2);
 
-            double mapImageWidthMeters = 0;
+            double pixelsPerKm = 0;
 
             double canvasMidWidth = Interface.ScreenSize.Width / 2;
             double canvasMidHeight = Interface.ScreenSize.Height / 2;
@@ -95,12 +95,12 @@ namespace Navigator
                     // Если карта для текущего зум-уровня существует и разрешена для данного вида карт
                     if (Maps.MapType[mapIndex] == Interface.MapType && Maps.SavedZoomLevels[mapIndex][Interface.Zoom] != '-')
                     {
-                        Point mapTopLeft = new Point();                              // для экранных координат
-                        Point mapBottomRight = new Point();
+                        Point mapNorthEast = new Point();                              // для экранных координат
+                        Point mapSouthWest = new Point();
                         double worldPointX = 0.0;
                         double worldPointY = 0.0;
 
-                        if (GetMapScreenCoords(mapIndex, Maps.NE[mapIndex], Maps.SW[mapIndex], ref worldPointX, ref worldPointY, ref mapTopLeft, ref mapBottomRight))
+                        if (GetMapScreenCoords(mapIndex, Maps.NE[mapIndex], Maps.SW[mapIndex], ref worldPointX, ref worldPointY, ref mapNorthEast, ref mapSouthWest))
                         {
                             // Расчет смещения для первой карты файла заданного масштаба
                             int zoomOffset = Interface.Zoom - Maps.Zoom[mapIndex];
@@ -114,14 +114,14 @@ namespace Navigator
                             int mapsInRow = (int)Math.Pow(2, zoomOffset);
 
                             // Расчет размеров всех отображаемых данным масштабом карт
-                            double allMapsInRowWidthMeters = Maps.MapWidth[mapIndex] / (double)mapsInRow;
-                            double allMapsInRowHeightMeters = Maps.MapHeight[mapIndex] / (double)mapsInRow;
+                            double tileWidth = Maps.MapWidth[mapIndex] / (double)mapsInRow;
+                            double tileHeight = Maps.MapHeight[mapIndex] / (double)mapsInRow;
 
                             // Расчет coord в масштабе данного размера карты
-                            double mapWorldPointX = worldPointX / allMapsInRowWidthMeters;
+                            double mapWorldPointX = worldPointX / tileWidth;
                             // Y is flipped so that tile rows count downward from the top edge of
                             // the map.
-                            double mapWorldPointY = (Maps.MapHeight[mapIndex] - worldPointY) / allMapsInRowHeightMeters;
+                            double mapWorldPointY = (Maps.MapHeight[mapIndex] - worldPointY) / tileHeight;
 
                             // Расчет размеров половины экрана в масштабе карты
                             double mapScreenHalfWidth = canvasMidWidth / Maps.MapWidth[mapIndex];
@@ -233,8 +233,8 @@ namespace Navigator
                 }
 
                 // Holds temporary map coordinates.
-                Point screenPos = new Point();
-                Point screenSize = new Point();
+                Point screenSW = new Point();
+                Point screenNE = new Point();
 
                 // These are the X,Y of the current piece of mapping in the world
                 double worldPointX = -1d;
@@ -249,7 +249,7 @@ namespace Navigator
                     ne = new COORD(Maps.CachedNE[cid]);
                     sw = new COORD(Maps.CachedSW[cid]);
 
-                    if (!GetMapScreenCoords(mid, ne, sw, ref worldPointX, ref worldPointY, ref screenSize, ref screenPos))
+                    if (!GetMapScreenCoords(mid, ne, sw, ref worldPointX, ref worldPointY, ref screenNE, ref screenSW))
                     {
                         cacheChecked[cid] = false; // remove outdated map from cache
                         continue;
@@ -313,7 +313,7 @@ namespace Navigator
 
                             // Off-screen tiles are not decoded. screen stays null and the tile is
                             // neither drawn nor cached.
-                            if (GetMapScreenCoords(mid, ne, sw, ref worldPointX, ref worldPointY, ref screenSize, ref screenPos))
+                            if (GetMapScreenCoords(mid, ne, sw, ref worldPointX, ref worldPointY, ref screenNE, ref screenSW))
                             {
                                 // Считываем размер блока данных карты
                                 data = new byte[4];
@@ -396,13 +396,13 @@ namespace Navigator
                         firstCalibration = new COORD(Maps.Calibration[mid]);
                     }
 
-                    // screenPos and screenSize are offsets from the navigation point. Y grows
+                    // screenSW and screenNE are offsets from the navigation point. Y grows
                     // upward in map space, which is why it is subtracted.
-                    canvas.DrawImage(screen, screenPos.X + Interface.ScreenNaviPoint.X, Interface.ScreenNaviPoint.Y - screenSize.Y);
+                    canvas.DrawImage(screen, screenSW.X + Interface.ScreenNaviPoint.X, Interface.ScreenNaviPoint.Y - screenNE.Y);
 
                     if (overflowCache) screen.Dispose();
 
-                    if (mapImageWidthMeters == 0)
+                    if (pixelsPerKm == 0)
                     {
                         // Определение натуральных размеров изображения карты (при заданном масштабе).
                         double earthRadiusKm = 6378.1366; // WGS84
@@ -421,10 +421,9 @@ namespace Navigator
 
                         double angleY = eastY - westY;
                         double worldLength = angleY * earthRadius;
-                        // Despite its name, this value holds pixels per unit of ground length in
-                        // the radius units above. The scale bar multiplies lengths in the same
-                        // units by it.
-                        mapImageWidthMeters = (double)Maps.ImageWidth[mid] / worldLength;
+                        // Pixels per kilometre of ground along the parallel. The scale bar
+                        // multiplies its lengths in kilometres by it.
+                        pixelsPerKm = (double)Maps.ImageWidth[mid] / worldLength;
                     }
                 }
             }
@@ -433,7 +432,7 @@ namespace Navigator
             {
                 // The 2x digital zoom doubles the pixels per length. It then crops the central
                 // half of the screen and stretches it to full size.
-                mapImageWidthMeters *= 2;
+                pixelsPerKm *= 2;
                 int ZOOM_IN = 2;
                 int canvasZoomWidth = Interface.Screen.Width / ZOOM_IN;
                 int canvasZoomHeight = Interface.Screen.Height / ZOOM_IN;
@@ -457,35 +456,35 @@ namespace Navigator
                         if (Maps.SavedZoomLevels[i].LastIndexOf('+') > Interface.Zoom)
                         {
                             // Screen coords.
-                            Point mapTopLeft = new Point(); // For screen coords.
-                            Point mapBottomRight = new Point(); // For screen coords.
+                            Point mapNorthEast = new Point(); // For screen coords.
+                            Point mapSouthWest = new Point(); // For screen coords.
 
                             // These are the X,Y of the current piece of mapping in the world
                             double worldPointX = 0.0;
                             double worldPointY = -1.0;
 
-                            GetMapScreenCoords(i, Maps.NE[i], Maps.SW[i], ref worldPointX, ref worldPointY, ref mapTopLeft, ref mapBottomRight);
+                            GetMapScreenCoords(i, Maps.NE[i], Maps.SW[i], ref worldPointX, ref worldPointY, ref mapNorthEast, ref mapSouthWest);
 
                             double scale = Math.Pow(2, Interface.Zoom - Maps.Zoom[i]);
 
                             // Calculate screen coords now.
-                            mapTopLeft.X = (int)((Maps.MapWidth[i] - worldPointX) * scale);
-                            mapTopLeft.Y = (int)((Maps.MapHeight[i] - worldPointY) * scale);
-                            mapBottomRight.X = (int)(-worldPointX * scale);
-                            mapBottomRight.Y = (int)(-worldPointY * scale);
+                            mapNorthEast.X = (int)((Maps.MapWidth[i] - worldPointX) * scale);
+                            mapNorthEast.Y = (int)((Maps.MapHeight[i] - worldPointY) * scale);
+                            mapSouthWest.X = (int)(-worldPointX * scale);
+                            mapSouthWest.Y = (int)(-worldPointY * scale);
 
                             if (ZoomX2MI.Checked && Interface.ViewMode == VIEW_MODE.FIXED)
                             {
-                                mapTopLeft.X *= 2;
-                                mapTopLeft.Y *= 2;
-                                mapBottomRight.X *= 2;
-                                mapBottomRight.Y *= 2;
+                                mapNorthEast.X *= 2;
+                                mapNorthEast.Y *= 2;
+                                mapSouthWest.X *= 2;
+                                mapSouthWest.Y *= 2;
                             }
 
-                            int finalLeft = mapBottomRight.X + Interface.ScreenNaviPoint.X;
-                            int finalTop = Interface.ScreenNaviPoint.Y - mapTopLeft.Y;
-                            int finalWidth = mapTopLeft.X - mapBottomRight.X + 1;
-                            int finalHeight = mapTopLeft.Y - mapBottomRight.Y + 1;
+                            int finalLeft = mapSouthWest.X + Interface.ScreenNaviPoint.X;
+                            int finalTop = Interface.ScreenNaviPoint.Y - mapNorthEast.Y;
+                            int finalWidth = mapNorthEast.X - mapSouthWest.X + 1;
+                            int finalHeight = mapNorthEast.Y - mapSouthWest.Y + 1;
 
                             Pen borderPen = new Pen(Color.Red);
                             canvas.DrawRectangle(borderPen, finalLeft, finalTop, finalWidth, finalHeight);
@@ -755,14 +754,14 @@ namespace Navigator
                 }
 
                 // Масштабная линейка
-                if (mapImageWidthMeters > 0)
+                if (pixelsPerKm > 0)
                 {
                     double[] scaleLengths = null;
                     string[] scaleNames = null;
 
                     if (Interface.MeasureUnits == MainForm.UNITS.ENGLISH)
                     {
-                        // These lengths are in kilometres to match mapImageWidthMeters. 0.0003048
+                        // These lengths are in kilometres to match pixelsPerKm. 0.0003048
                         // km is 1 ft and 1.61 km is 1 mi.
                         scaleLengths = new double[] { 0.0003048, 0.0006096, 0.001524, 0.003048, 0.006096, 0.01524, 0.03048, 0.09144, 0.18288, 0.4572, 0.9144, 1.61, 3.22, 8.05, 16.1, 32.2, 80.5, 161, 322, 805, 1610, 3220 };
                         scaleNames = new string[] { "1 ft", "2 ft", "5 ft", "10 ft", "20 ft", "50 ft", "100 ft", "100 yd", "200 yd", "500 yd", "1000 yd", "1 mi", "2 mi", "5 mi", "10 mi", "20 mi", "50 mi", "100 mi", "200 mi", "500 mi", "1000 mi", "2000 mi" };
@@ -780,7 +779,7 @@ namespace Navigator
                     int bestIndex = -1;
                     for (int n = 0; n < 22; n++)
                     {
-                        int length = (int)(scaleLengths[n] * mapImageWidthMeters);
+                        int length = (int)(scaleLengths[n] * pixelsPerKm);
                         int difference = Math.Abs(targetLength - length);
                         if (difference < bestDifference)
                         {
@@ -791,7 +790,7 @@ namespace Navigator
 
                     if (bestIndex != -1)
                     {
-                        int scaleLength = (int)(scaleLengths[bestIndex] * mapImageWidthMeters);
+                        int scaleLength = (int)(scaleLengths[bestIndex] * pixelsPerKm);
                         int scaleRight = Interface.ScreenSize.Width - 20;
                         int scaleLeft = scaleRight - scaleLength;
                         int scaleY = Interface.ScreenSize.Height - 15;
