@@ -408,7 +408,7 @@ namespace Navigator
 			BatteryPowerStatus status = new BatteryPowerStatus();
 			GetSystemPowerStatusEx(status,true);
 			// ACLineStatus 1 means running on external power.
-			return (status.ACLineStatus==1)?true:false;
+			return status.ACLineStatus==1;
 		}
 		bool SwitchedOn()
 		{
@@ -416,7 +416,7 @@ namespace Navigator
 			byte[] buffer = new byte[100];
 			uint flags;
 			GetSystemPowerState(buffer, buffer.Length, out flags);
-			return ((flags&POWER_STATE_ON)!=0)?true:false;
+			return (flags&POWER_STATE_ON)!=0;
 		}
 
 		private void MainForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)

@@ -65,10 +65,10 @@ namespace Navigator
             }
 
             // Устанавливаем размеры/соотношения для отрисовки указателя
-            float xFactor = (float)Interface.ScreenSize.Width / 480.0f;
+            float xFactor = Interface.ScreenSize.Width / 480.0f;
             if (Interface.ViewMode == VIEW_MODE.ROTATE)
             {
-                xFactor = (float)DX.ScreenSize / 480.0f;
+                xFactor = DX.ScreenSize / 480.0f;
             }
 
             // Marker sizes scale with screen width against a 480-pixel reference. On a 240-pixel
@@ -202,7 +202,6 @@ namespace Navigator
             {
                 font = new Font("Arial", 20, FontStyle.Regular);
                 text = "No Map";
-                textSize = new SizeF();
                 textSize = canvas.MeasureString(text, font);
                 textOffsetX = -3;
                 textOffsetY = -13;
@@ -423,7 +422,7 @@ namespace Navigator
                         double worldLength = angleY * earthRadius;
                         // Pixels per kilometre of ground along the parallel. The scale bar
                         // multiplies its lengths in kilometres by it.
-                        pixelsPerKm = (double)Maps.ImageWidth[mid] / worldLength;
+                        pixelsPerKm = Maps.ImageWidth[mid] / worldLength;
                     }
                 }
             }
@@ -576,7 +575,6 @@ namespace Navigator
                 }
 
                 font = new Font("Arial", 8, FontStyle.Regular);
-                textSize = new SizeF();
 
                 // Only POIs whose group and own node are both checked are drawn. Each node's Tag
                 // must be a COORD.

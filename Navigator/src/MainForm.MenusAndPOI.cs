@@ -22,7 +22,7 @@ namespace Navigator
         /// </summary>
         private void InputCoordinatesFinalTextBox_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (((int)e.KeyChar) == 13)
+            if (e.KeyChar == 13)
             {
                 CloseInputCoordinatesPanel();
 
@@ -40,16 +40,16 @@ namespace Navigator
                     // The sender identifies which input format is active: the decimal format ends
                     // with LonTextBox, degrees-minutes with LonMinMTextBox,
                     // degrees-minutes-seconds with LonSecTextBox.
-                    if (((TextBox)sender) == LonTextBox)
+                    if (sender == LonTextBox)
                     {
                         Interface._inputCoord.Latitude = Convert.ToDouble(LatTextBox.Text, Interface.provider);
                         Interface._inputCoord.Longitude = Convert.ToDouble(LonTextBox.Text, Interface.provider);
                     }
 
-                    double lat, lon, secs;
+                    double lat, secs;
                     // Degrees plus decimal minutes, e.g. 40 and 30.5 give 40 + 30.5/60 =
                     // 40.508333.
-                    if (((TextBox)sender) == LonMinMTextBox)
+                    if (sender == LonMinMTextBox)
                     {
                         lat = Convert.ToDouble(LatDegMTextBox.Text, Interface.provider);
                         secs = Convert.ToDouble(LatMinMTextBox.Text, Interface.provider);
@@ -72,7 +72,7 @@ namespace Navigator
                         Interface._inputCoord.Longitude = lat + secs / 60d;
                     }
                     // Degrees, minutes and seconds, e.g. 40, 30, 36 give 40 + 0.5 + 0.01 = 40.51.
-                    if (((TextBox)sender) == LonSecTextBox)
+                    if (sender == LonSecTextBox)
                     {
                         lat = Convert.ToDouble(LatDegTextBox.Text, Interface.provider);
                         secs = Convert.ToDouble(LatMinTextBox.Text, Interface.provider);
@@ -91,7 +91,7 @@ namespace Navigator
                             Interface._inputCoord.Latitude = -100;
                             return;
                         }
-                        Interface._inputCoord.Longitude = lon = lat + secs / 60d + secs2 / 3600d;
+                        Interface._inputCoord.Longitude = lat + secs / 60d + secs2 / 3600d;
                     }
                     // -200 is folded into the -100 invalid code so callers only need to check one
                     // value.
@@ -137,7 +137,7 @@ namespace Navigator
                     }
                     return;
                 }
-                catch (Exception e1)
+                catch (Exception)
                 {
                     Interface._inputCoord.Latitude = -100;
                     return;
@@ -197,7 +197,7 @@ namespace Navigator
 
         private void InputNameTextBox_KeyPress(object sender, KeyPressEventArgs e)
         {
-            if (((int)e.KeyChar) == 13)
+            if (e.KeyChar == 13)
             {
                 // Trimming guarantees the value differs from the " " sentinel, so Enter on a blank
                 // box returns "".
@@ -690,7 +690,7 @@ namespace Navigator
                     writer.Flush();
                 } // the using statement automatically calls Dispose() which closes the stream
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 return false;
             }
@@ -800,7 +800,7 @@ namespace Navigator
                     writer.Flush();
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 return false;
             }
@@ -842,7 +842,7 @@ namespace Navigator
                         selectedNode.Tag = newPath;
                         selectedNode.Text = name;
                     }
-                    catch (System.Exception ex)
+                    catch (System.Exception)
                     {
                         MessageBox.Show("File cannot be renamed: please check file or name");
                     }
@@ -926,7 +926,7 @@ namespace Navigator
                     writer.Flush();
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 return false;
             }

@@ -198,7 +198,7 @@ namespace Navigator {
                     Point ptSouthWest = new Point();
                     double fLon = 0, fLat = 0;
                     if (GetMapScreenCoords(mp, Maps.NE[mp], Maps.SW[mp],
-                        ref (fLon), ref (fLat), ref ptNorthEast, ref ptSouthWest)) {
+                        ref fLon, ref fLat, ref ptNorthEast, ref ptSouthWest)) {
                         if (minZoom <= zoom && maxZoom >= zoom) {
                             // SavedZoomLevels[mp] holds '+' for each level that has stored data. A
                             // map that covers the level but has no saved level up to its maximum
@@ -251,7 +251,7 @@ namespace Navigator {
                     Point ptSouthWest = new Point();
                     double fLon = 0, fLat = 0;
                     if (GetMapScreenCoords(mp, Maps.NE[mp], Maps.SW[mp],
-                        ref (fLon), ref (fLat), ref ptNorthEast, ref ptSouthWest)) {
+                        ref fLon, ref fLat, ref ptNorthEast, ref ptSouthWest)) {
                         if (minZoom <= zoom && maxZoom >= zoom) {
                             for (int i = zoom; i >= minZoom; i--)
                                 if (Maps.SavedZoomLevels[mp][i] == '+')
@@ -297,7 +297,7 @@ namespace Navigator {
                     Point ptSouthWest = new Point();
                     double fLon = 0, fLat = 0;
                     if (GetMapScreenCoords(mp, Maps.NE[mp], Maps.SW[mp],
-                        ref (fLon), ref (fLat), ref ptNorthEast, ref ptSouthWest)) {
+                        ref fLon, ref fLat, ref ptNorthEast, ref ptSouthWest)) {
                         if (minZoom <= zoom && maxZoom >= zoom) {
 
                             // If the search finds no saved level, closest_up ends at maxZoom + 1
@@ -360,7 +360,7 @@ namespace Navigator {
 
                 // Get the closest higher map type
                 if (GetMapScreenCoords(mp, Maps.NE[mp], Maps.SW[mp],
-                    ref (fLon), ref (fLat), ref ptNorthEast, ref ptSouthWest)) {
+                    ref fLon, ref fLat, ref ptNorthEast, ref ptSouthWest)) {
 
                     if (Maps.MapType[mp] > type) {
                         if (Math.Abs(defaultType - type) >= Math.Abs(Maps.MapType[mp] - type)) {
@@ -408,7 +408,7 @@ namespace Navigator {
                     double fLon = 0, fLat = 0;
 
                     if (GetMapScreenCoords(mp, Maps.NE[mp], Maps.SW[mp],
-                        ref (fLon), ref (fLat), ref ptNorthEast, ref ptSouthWest)) {
+                        ref fLon, ref fLat, ref ptNorthEast, ref ptSouthWest)) {
 
                         if (Maps.MapType[mp] <= defaultType) {
 
@@ -478,7 +478,7 @@ namespace Navigator {
                 double fLon = 0, fLat = 0;
 
                 if (GetMapScreenCoords(mp, Maps.NE[mp], Maps.SW[mp],
-                    ref (fLon), ref (fLat), ref ptNorthEast, ref ptSouthWest))
+                    ref fLon, ref fLat, ref ptNorthEast, ref ptSouthWest))
                     if (Maps.MapType[mp] == type)
                         return type;
             }
