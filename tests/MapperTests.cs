@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// M1 to M4: the Mapper's project settings, project file, tile counts and zoom mask.
+	/// The Mapper's project settings, project file, tile counts and zoom mask.
 	/// </summary>
 	public class MapperTests
 	{

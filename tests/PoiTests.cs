@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// N13 to N15: the POI list and its KML files, the POIs on the map, the map correction.
+	/// The POI list and its KML files, the POIs on the map, the map correction.
 	/// </summary>
 	public class PoiTests
 	{

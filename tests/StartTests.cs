@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// N1, N2 and N19: the start as Program runs it, the map files it reads, a tile in its place,
+	/// The start as Program runs it, the map files it reads, a tile in its place,
 	/// the end with no map and the wake-up request.
 	/// </summary>
 	public class StartTests

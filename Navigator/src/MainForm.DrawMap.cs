@@ -775,7 +775,7 @@ namespace Navigator
                     int targetLength = Interface.ScreenSize.Width / 5;
                     int bestDifference = 1000000;
                     int bestIndex = -1;
-                    for (int n = 0; n < 22; n++)
+                    for (int n = 0; n < scaleLengths.Length; n++)
                     {
                         int length = (int)(scaleLengths[n] * pixelsPerKm);
                         int difference = Math.Abs(targetLength - length);

@@ -8,10 +8,10 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// N3 to N12, N16 to N18: the Navigator's jobs from the keys, the touch zones and the menus,
+	/// The Navigator driven from the keys, the touch zones and the menus,
 	/// through the handlers as the form wires them.
 	/// </summary>
-	public class JobTests
+	public class ControlTests
 	{
 		static bool Visible(App app, string control)
 		{
