@@ -649,7 +649,7 @@ namespace Navigator
 		{
 			public string InitError;
 			public bool Available = true;
-			public Point ScreenPOI;
+			public Point ScreenNaviPoint;
 			public int ScreenSize;
 			public ScreenOrientation ScreenOrientation;
 			public Device Device;

@@ -66,9 +66,9 @@ namespace Navigator
 					return;
 				}
 			}
-			catch(Exception Ex2)
+			catch(Exception Ex)
 			{
-				if(Ex2.Message!="") MessageBox.Show("We have a problem here:\n"+Ex2.Message,"Terracrosser");
+				if(Ex.Message!="") MessageBox.Show("We have a problem here:\n"+Ex.Message,"Terracrosser");
 				Application.Exit();
 				return;
 			}

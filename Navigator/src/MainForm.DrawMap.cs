@@ -854,7 +854,7 @@ namespace Navigator
                     double heading = DegreeToRadian(Gps.Data.heading);
                     int halfScreen = DX.ScreenSize / 2;
 
-                    Point naviOffset = new Point(0, halfScreen - DX.ScreenPOI.Y);
+                    Point naviOffset = new Point(0, halfScreen - DX.ScreenNaviPoint.Y);
                     naviOffset = RotatePoint(naviOffset, -heading);
 
                     Point center = new Point((int)canvasMidWidth, (int)canvasMidHeight);

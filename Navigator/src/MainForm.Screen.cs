@@ -110,9 +110,9 @@ namespace Navigator
 
 					// Places the navigation point a fifth of the screen height below centre, as a
 					// fraction of the quad side measured from its bottom.
-					double POI_YRatio = (MapRadius - Interface.ScreenSize.Height * 0.5 + Interface.ScreenSize.Height * 0.2) / (MapRadius * 2);
+					double NaviPointYRatio = (MapRadius - Interface.ScreenSize.Height * 0.5 + Interface.ScreenSize.Height * 0.2) / (MapRadius * 2);
 
-					DX.ScreenPOI = new Point(DX.ScreenSize / 2, (int)(DX.ScreenSize * (1 - POI_YRatio)));
+					DX.ScreenNaviPoint = new Point(DX.ScreenSize / 2, (int)(DX.ScreenSize * (1 - NaviPointYRatio)));
 
 					DX.InitError = "Populating Vertex Buffer Failed";
 
